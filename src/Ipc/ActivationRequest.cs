@@ -1,0 +1,25 @@
+/*
+ * An activation request with the launch arguments, the handler that answers it, and the desktop
+ * that a handler waits for and activates. IpcModule has nothing to configure.
+ */
+using Ixvidor.Core;
+
+namespace Ixvidor.Ipc;
+
+public sealed record class ActivationRequest(IReadOnlyList<string> Arguments);
+
+public interface IActivationHandler
+{
+    ValueTask HandleAsync(ActivationRequest request, CancellationToken cancellationToken = default);
+}
+
+public interface IDesktopActivation
+{
+    Task WaitForReadyAsync(CancellationToken cancellationToken);
+
+    Task ActivateMainWindowAsync(CancellationToken cancellationToken);
+
+    Task InvokeOnMainWindowAsync(Func<IServiceProvider, ValueTask> action, CancellationToken cancellationToken);
+}
+
+public sealed class IpcModule : IxvidorModule;
