@@ -18,6 +18,7 @@ public sealed class AvaloniaIpcModule : IxvidorModule
 
     public override void ConfigureServices(ModuleContext context)
     {
+        context.Services.TryAddSingleton<IDesktopActivation, AvaloniaDesktopActivation>();
         // TryAdd keeps any IActivationHandler that is already registered. GetService makes the
         // callback optional and resolves it once, when this singleton is built.
         context.Services.TryAddSingleton<IActivationHandler>(services =>

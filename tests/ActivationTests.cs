@@ -1,6 +1,9 @@
-// Tests of the registration rules and of answering an activation request.
+// Registration rules and answering an activation request.
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Threading;
 using Microsoft.Extensions.DependencyInjection;
-using Ixvidor.Avalonia.Ipc;
 using Ixvidor.Core;
 using Ixvidor.Ipc;
 using Xunit;
@@ -16,18 +19,37 @@ public sealed class ActivationTests
         Assert.Throws<InvalidOperationException>(() => services.AddActivationHandler<OtherHandler>());
 
         var existing = new OtherHandler();
-        var provider = new ServiceCollection().AddSingleton<IActivationHandler>(existing)
-            .AddModule<AvaloniaIpcModule>().BuildServiceProvider();
-        Assert.Same(existing, provider.GetRequiredService<IActivationHandler>());
+        Assert.Same(existing, new ServiceCollection().AddSingleton<IActivationHandler>(existing)
+            .AddModule<AvaloniaIpcModule>().BuildServiceProvider().GetRequiredService<IActivationHandler>());
     }
 
-    private sealed class RecordingHandler : IActivationHandler
+    [Fact]
+    public async Task RequestSentBeforeStartRunsTheHandlerOnTheUIThreadOnceTheWindowIsShown()
     {
-        public ValueTask HandleAsync(ActivationRequest request, CancellationToken cancellationToken = default) => default;
+        var handled = new ServiceCollection().AddActivationHandler<RecordingHandler>().AddModule<AvaloniaIpcModule>()
+            .BuildServiceProvider().GetRequiredService<IActivationHandler>()
+            .HandleAsync(new ActivationRequest(["one", "two"])).AsTask();
+        await Task.Delay(300);
+        Assert.False(handled.IsCompleted);
+
+        Window? window = null;
+        _ = Task.Run(() => AppBuilder.Configure<Application>().UseHeadless(new()).StartWithClassicDesktopLifetime([],
+            lifetime => lifetime.Startup += (_, _) => lifetime.MainWindow = window = new() { ShowActivated = false }));
+        await handled.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Equal("one twoTrue", RecordingHandler.Seen);
+        Assert.True(await Dispatcher.UIThread.InvokeAsync(() => window!.IsActive));
     }
 
-    private sealed class OtherHandler : IActivationHandler
+    private class RecordingHandler : IActivationHandler
     {
-        public ValueTask HandleAsync(ActivationRequest request, CancellationToken cancellationToken = default) => default;
+        public static string? Seen;
+
+        public ValueTask HandleAsync(ActivationRequest request, CancellationToken cancellationToken = default)
+        {
+            Seen = string.Join(' ', request.Arguments) + Dispatcher.UIThread.CheckAccess();
+            return default;
+        }
     }
+
+    private sealed class OtherHandler : RecordingHandler;
 }

@@ -1,7 +1,4 @@
-/*
- * A module names the modules it needs in ConfigureModule and registers its services in
- * ConfigureServices; AddModule runs each module once, the modules it needs first.
- */
+// Modules, each configured once and after the modules it names.
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Ixvidor.Core;
@@ -9,7 +6,6 @@ namespace Ixvidor.Core;
 public abstract class IxvidorModule
 {
     public virtual void ConfigureModule(ModuleBuilder builder) { }
-
     public virtual void ConfigureServices(ModuleContext context) { }
 }
 
@@ -17,13 +13,11 @@ public sealed record class ModuleContext(IServiceCollection Services);
 
 public sealed class ModuleBuilder
 {
-    private readonly HashSet<Type> added = [];
-
     internal List<IxvidorModule> Modules { get; } = [];
 
     public ModuleBuilder AddModule<TModule>() where TModule : IxvidorModule, new()
     {
-        if (added.Add(typeof(TModule)))
+        if (!Modules.Exists(m => m.GetType() == typeof(TModule)))
         {
             var module = new TModule();
             module.ConfigureModule(this);
@@ -38,8 +32,6 @@ public static class ModuleServiceCollectionExtensions
     public static IServiceCollection AddModule<TModule>(this IServiceCollection services)
         where TModule : IxvidorModule, new()
     {
-        ArgumentNullException.ThrowIfNull(services);
-
         var context = new ModuleContext(services);
         foreach (var module in new ModuleBuilder().AddModule<TModule>().Modules)
             module.ConfigureServices(context);

@@ -1,7 +1,4 @@
-/*
- * An activation request with the launch arguments, the handler that answers it, and the desktop
- * that a handler waits for and activates. IpcModule has nothing to configure.
- */
+// Activation requests, their handler and the desktop they wait for.
 using Ixvidor.Core;
 
 namespace Ixvidor.Ipc;
@@ -16,9 +13,7 @@ public interface IActivationHandler
 public interface IDesktopActivation
 {
     Task WaitForReadyAsync(CancellationToken cancellationToken);
-
     Task ActivateMainWindowAsync(CancellationToken cancellationToken);
-
     Task InvokeOnMainWindowAsync(Func<IServiceProvider, ValueTask> action, CancellationToken cancellationToken);
 }
 
