@@ -1,4 +1,4 @@
-// Registration rules and answering an activation request.
+// Tests of the registration rules and of job 3.
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;

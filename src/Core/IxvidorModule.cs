@@ -13,11 +13,12 @@ public sealed record class ModuleContext(IServiceCollection Services);
 
 public sealed class ModuleBuilder
 {
+    private readonly HashSet<Type> added = [];
     internal List<IxvidorModule> Modules { get; } = [];
 
     public ModuleBuilder AddModule<TModule>() where TModule : IxvidorModule, new()
     {
-        if (!Modules.Exists(m => m.GetType() == typeof(TModule)))
+        if (added.Add(typeof(TModule)))
         {
             var module = new TModule();
             module.ConfigureModule(this);
