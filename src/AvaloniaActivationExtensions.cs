@@ -29,8 +29,7 @@ public static class AvaloniaActivationExtensions
         {
             // THandler is resolved on each call from the provider the callback receives; it is not
             // captured at registration.
-            var handler = provider.GetRequiredService<THandler>();
-            return handler.HandleAsync(request, cancellationToken);
+            return provider.GetRequiredService<THandler>().HandleAsync(request, cancellationToken);
         }));
         return services;
     }
