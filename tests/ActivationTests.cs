@@ -1,4 +1,4 @@
-// Tests of the registration rules and of job 3.
+// Tests of the registration rules and of a request sent before Avalonia starts.
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless;
